@@ -27,7 +27,7 @@ namespace CYVENEX
 
         static TestDatabase()
         {
-            ConnStr = "server=db.example;port=3306;database=test_db;user id=<user>;password=<password>;Charset=utf8";
+            ConnStr = Environment.GetEnvironmentVariable("TEST_DB_CONNSTR") ?? "server=db.example;port=3306;database=test_db;user id=<user>;password=<password>;Charset=utf8";
         }
 
         public TestDatabase()
@@ -389,7 +389,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Team_Up_Rst_ALL()
         {
-            return cHTestDatbase("select * from team_up_result order by ID DESC limit 70 ");
+            return cHTestDatbase("select * from aid_team_up order by ID DESC limit 70 ");
         }
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Staus_Check_Data_By_Sn(string sn)
         {
-            return cHTestDatbase("select realtime,mac,sn,result from aid_sn_mac where UID = "
+            return cHTestDatbase("select realtime,spp_mac,sn,result from aid_sn_mac where UID = "
                    + "(SELECT MAX(UID) FROM aid_sn_mac where sn=@sn) "
                   + " AND sn=@sn", new MySqlParameter("@sn", sn));
         }
