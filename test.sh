@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# 建立 test_db, 编译, 在 Mono 下运行测试
+# 建立 test_db, 编译 (含示例), 在 Mono 下运行测试
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -13,6 +13,7 @@ SQL
 mysql --default-character-set=utf8mb4 test_db < src/test_db.sql
 export TEST_DB_CONNSTR="server=127.0.0.1;port=3306;database=test_db;user id=test_station;password=test_station;Charset=utf8"
 
+dotnet build example/Example.csproj -nologo -v q
 dotnet build tests/Tests.csproj -nologo -v q
 cd tests/bin/Debug/net48
 xvfb-run -a mono xunit.console.exe Tests.dll

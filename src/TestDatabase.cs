@@ -117,10 +117,10 @@ namespace CYVENEX
                 if (string.Compare(my_softversion, softversion_me) > 0)//比较 相同返回0  大于返回1  小于返回-1   string.equals是完全相同 返回true
                 {
                     DialogResult res;
-                    res = MessageBox.Show("有新的升级程序最新版本号" + my_softversion + "，当前版本为" + "更新内容为：" + my_ChangeRemarks + "是否升级！", "升级提示", MessageBoxButtons.OKCancel);
+                    res = MessageBox.Show("有新的升级程序最新版本号" + my_softversion + "，当前版本为" + softversion_me + "，" + "更新内容为：" + my_ChangeRemarks + "是否升级！", "升级提示", MessageBoxButtons.OKCancel);
                     if (res == DialogResult.Cancel) return;
 
-                    string my_kason = Application.StartupPath + "\\SoftwareUpdate.exe";
+                    string my_kason = System.IO.Path.Combine(Application.StartupPath, "SoftwareUpdate.exe");
                     Process upgrade = new Process();
                     upgrade.StartInfo.UseShellExecute = false;
                     upgrade.StartInfo.RedirectStandardOutput = true;
