@@ -114,7 +114,8 @@ namespace CYVENEX
                 my_softversion = dataTable_Temp.Rows[0][2].ToString();   //软件版本号
                 my_ChangeRemarks = dataTable_Temp.Rows[0][3].ToString(); //软件更新修改内容
                 my_DownLocation = dataTable_Temp.Rows[0][4].ToString();  //软件的下载位置
-                if (string.Compare(my_softversion, softversion_me) > 0)//比较 相同返回0  大于返回1  小于返回-1   string.equals是完全相同 返回true
+                if (Version.TryParse(my_softversion, out Version v_server) && Version.TryParse(softversion_me, out Version v_me)
+                    ? v_server > v_me : string.Compare(my_softversion, softversion_me) > 0)//版本号按数字逐段比较 (1.10 大于 1.9), 不是数字版本号时按字符串比较  相同返回0  大于返回1  小于返回-1
                 {
                     DialogResult res;
                     res = MessageBox.Show("有新的升级程序最新版本号" + my_softversion + "，当前版本为" + softversion_me + "，" + "更新内容为：" + my_ChangeRemarks + "是否升级！", "升级提示", MessageBoxButtons.OKCancel);
