@@ -43,7 +43,7 @@ namespace CYVENEX
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private DataTable cHTestDatbase(string my_sql, params MySqlParameter[] parameters)
+        private DataTable QuerySql(string my_sql, params MySqlParameter[] parameters)
         {
             if (my_sql.Contains("Alert"))
             {
@@ -109,7 +109,7 @@ namespace CYVENEX
         {
             try
             {
-                dataTable_Temp = cHTestDatbase("SELECT * from  softinfo where softwarename=@softwarename",
+                dataTable_Temp = QuerySql("SELECT * from  softinfo where softwarename=@softwarename",
                     new MySqlParameter("@softwarename", softwarename));
                 my_softversion = dataTable_Temp.Rows[0][2].ToString();   //软件版本号
                 my_ChangeRemarks = dataTable_Temp.Rows[0][3].ToString(); //软件更新修改内容
@@ -184,7 +184,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Team_Up_By_Sn(string sn)
         {
-            return cHTestDatbase("select * from aid_team_up where sn =@sn", new MySqlParameter("@sn", sn));
+            return QuerySql("select * from aid_team_up where sn =@sn", new MySqlParameter("@sn", sn));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -202,7 +202,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Remove_Bat_Limit_By_Sn(string sn)
         {
-            return cHTestDatbase("select * from aid_remove_battery where sn =@sn", new MySqlParameter("@sn", sn));
+            return QuerySql("select * from aid_remove_battery where sn =@sn", new MySqlParameter("@sn", sn));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -219,7 +219,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Battery_Check_By_Sn(string sn)
         {
-            return cHTestDatbase("select * from aid_battery_check where sn =@sn", new MySqlParameter("@sn", sn));
+            return QuerySql("select * from aid_battery_check where sn =@sn", new MySqlParameter("@sn", sn));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -240,13 +240,13 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Sn_All()
         {
-            return cHTestDatbase("select ID,realtime from aid_sn_generator order by ID DESC limit 1 ");
+            return QuerySql("select ID,realtime from aid_sn_generator order by ID DESC limit 1 ");
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Sn_By_Sn(string sn)
         {
-            return cHTestDatbase("select * from aid_sn_generator where sn =@sn", new MySqlParameter("@sn", sn));
+            return QuerySql("select * from aid_sn_generator where sn =@sn", new MySqlParameter("@sn", sn));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -277,7 +277,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Sn_Generator_User(string machine_mac)
         {
-            return cHTestDatbase("select * from sn_generator_user where machine_mac =@machine_mac",
+            return QuerySql("select * from sn_generator_user where machine_mac =@machine_mac",
                 new MySqlParameter("@machine_mac", machine_mac));
         }
 
@@ -288,7 +288,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Sn_Generator_All_Product(string sql)
         {
-            return cHTestDatbase("select * from sn_generator_product " + sql);
+            return QuerySql("select * from sn_generator_product " + sql);
         }
 
 
@@ -390,7 +390,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Team_Up_Rst_ALL()
         {
-            return cHTestDatbase("select * from aid_team_up order by ID DESC limit 70 ");
+            return QuerySql("select * from aid_team_up order by ID DESC limit 70 ");
         }
 
         /// <summary>
@@ -399,7 +399,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Team_Up_Rst_By_Sn(string sn)
         {
-            return cHTestDatbase("select * from aid_team_up where sn =@sn", new MySqlParameter("@sn", sn));
+            return QuerySql("select * from aid_team_up where sn =@sn", new MySqlParameter("@sn", sn));
         }
 
         /// <summary>
@@ -418,20 +418,20 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Bp_Data_By_Imei(string imei)
         {
-            return cHTestDatbase("select ID,realtime,bt_name,sn ,wifi_mac,iccid,imei,product_ver from bp_pro where imei =@imei ",
+            return QuerySql("select ID,realtime,bt_name,sn ,wifi_mac,iccid,imei,product_ver from bp_pro where imei =@imei ",
                 new MySqlParameter("@imei", imei));
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Bp_Data_By_Wifimac(string wifimac)
         {
-            return cHTestDatbase("select ID,realtime,bt_name,sn ,wifi_mac,iccid,imei,product_ver from bp_pro where wifi_mac =@wifimac ",
+            return QuerySql("select ID,realtime,bt_name,sn ,wifi_mac,iccid,imei,product_ver from bp_pro where wifi_mac =@wifimac ",
                 new MySqlParameter("@wifimac", wifimac));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Data_By_Btmac(string btmac)
         {
-            return cHTestDatbase("SELECT ID,realtime,sn,spp_mac,ble_mac,imei,batch_no FROM aid_pro_data where ble_mac IN(SELECT ble_mac from  aid_pro_data where"
+            return QuerySql("SELECT ID,realtime,sn,spp_mac,ble_mac,imei,batch_no FROM aid_pro_data where ble_mac IN(SELECT ble_mac from  aid_pro_data where"
                  + " spp_mac=@btmac) UNION SELECT ID,realtime,sn,spp_mac,ble_mac,imei,batch_no FROM  "
                  + "aid_pro_data where spp_mac=@btmac", new MySqlParameter("@btmac", btmac));
         }
@@ -450,7 +450,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_SoftWare_Info(string softwarename)
         {
-            return cHTestDatbase("select *  from softinfo where softwarename =@softwarename",
+            return QuerySql("select *  from softinfo where softwarename =@softwarename",
                 new MySqlParameter("@softwarename", softwarename));
         }
 
@@ -473,7 +473,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Cali_Data(string pj_sql)
         {
-            return cHTestDatbase("select * from aid_cali_data " + pj_sql);
+            return QuerySql("select * from aid_cali_data " + pj_sql);
         }
 
         /// <summary>
@@ -492,7 +492,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Spk_Fr_Data(string spp_bt_mac)
         {
-            return cHTestDatbase("select * from aid_spk_fr_data where mac =@mac ", new MySqlParameter("@mac", spp_bt_mac));
+            return QuerySql("select * from aid_spk_fr_data where mac =@mac ", new MySqlParameter("@mac", spp_bt_mac));
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Test_Data(string spp_bt_mac)
         {
-            return cHTestDatbase("select ear_l_r,bt_name,mic0_fog50_gain,mic1_fog50_gain from aid_test_data where UID = "
+            return QuerySql("select ear_l_r,bt_name,mic0_fog50_gain,mic1_fog50_gain from aid_test_data where UID = "
                  + "(SELECT MAX(UID) FROM aid_test_data where spp_mac=@spp_mac) "
                  + " AND spp_mac=@spp_mac", new MySqlParameter("@spp_mac", spp_bt_mac));
         }
@@ -551,7 +551,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Aid_Staus_Check_Data_By_Sn(string sn)
         {
-            return cHTestDatbase("select realtime,spp_mac,sn,result from aid_sn_mac where UID = "
+            return QuerySql("select realtime,spp_mac,sn,result from aid_sn_mac where UID = "
                    + "(SELECT MAX(UID) FROM aid_sn_mac where sn=@sn) "
                   + " AND sn=@sn", new MySqlParameter("@sn", sn));
         }
@@ -571,7 +571,7 @@ namespace CYVENEX
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DataTable Find_Bp_Test_Data(string sql)
         {
-            return cHTestDatbase("select * from bp_test_data " + sql);
+            return QuerySql("select * from bp_test_data " + sql);
         }
     }
 }
