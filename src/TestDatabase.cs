@@ -15,7 +15,7 @@ namespace CYVENEX
     {
         public System.Data.DataTable mytable_all;
         static string ConnStr;
-        MySqlConnection ConnAgain;
+        MySqlConnection Conn;
         DataTable dataTable_Temp;
         string my_softversion;
         string my_ChangeRemarks;
@@ -33,7 +33,7 @@ namespace CYVENEX
         public TestDatabase()
         {
             mytable_all = new DataTable();
-            ConnAgain = new MySqlConnection(ConnStr);
+            Conn = new MySqlConnection(ConnStr);
             my_softversion = "";
             my_ChangeRemarks = "";
             my_DownLocation = "";
@@ -54,7 +54,7 @@ namespace CYVENEX
             try
             {
                 DataSet ds = new DataSet();
-                MySqlDataAdapter sda = new MySqlDataAdapter(my_sql, ConnAgain); ds.Clear();
+                MySqlDataAdapter sda = new MySqlDataAdapter(my_sql, Conn); ds.Clear();
                 sda.SelectCommand.Parameters.AddRange(parameters);
                 sda.Fill(ds, "[OK]");
                 mytable_all = ds.Tables["[OK]"];
@@ -77,23 +77,23 @@ namespace CYVENEX
             int nums = 0; //返回值
             try
             {
-                if (ConnAgain.State != ConnectionState.Open)
-                    ConnAgain.Open();
+                if (Conn.State != ConnectionState.Open)
+                    Conn.Open();
 
                 MySqlCommand my_MysqlCon = new MySqlCommand();
-                my_MysqlCon.Connection = ConnAgain;
+                my_MysqlCon.Connection = Conn;
                 my_MysqlCon.CommandText = my_sql;
                 my_MysqlCon.Parameters.AddRange(parameters);
                 nums = my_MysqlCon.ExecuteNonQuery(); //返回受影响行数
                 my_MysqlCon.Dispose();
 
-                if (ConnAgain.State == ConnectionState.Open)
-                    ConnAgain.Close();
+                if (Conn.State == ConnectionState.Open)
+                    Conn.Close();
             }
             catch (Exception ex)
             {
-                if (ConnAgain.State == ConnectionState.Open)
-                    ConnAgain.Close();
+                if (Conn.State == ConnectionState.Open)
+                    Conn.Close();
 
                 MessageBox.Show("SQL执行过程中出现了异常信息：：" + ex);
                 MessageBox.Show("SQL语句：" + my_sql);
