@@ -80,12 +80,12 @@ namespace CYVENEX
                 if (Conn.State != ConnectionState.Open)
                     Conn.Open();
 
-                MySqlCommand my_MysqlCon = new MySqlCommand();
-                my_MysqlCon.Connection = Conn;
-                my_MysqlCon.CommandText = my_sql;
-                my_MysqlCon.Parameters.AddRange(parameters);
-                nums = my_MysqlCon.ExecuteNonQuery(); //返回受影响行数
-                my_MysqlCon.Dispose();
+                MySqlCommand my_MysqlCmd = new MySqlCommand();
+                my_MysqlCmd.Connection = Conn;
+                my_MysqlCmd.CommandText = my_sql;
+                my_MysqlCmd.Parameters.AddRange(parameters);
+                nums = my_MysqlCmd.ExecuteNonQuery(); //返回受影响行数
+                my_MysqlCmd.Dispose();
 
                 if (Conn.State == ConnectionState.Open)
                     Conn.Close();
