@@ -118,14 +118,13 @@ namespace CYVENEX
                     ? v_server > v_me : string.Compare(my_softversion, softversion_me) > 0)//版本号按数字逐段比较 (1.10 大于 1.9), 不是数字版本号时按字符串比较  相同返回0  大于返回1  小于返回-1
                 {
                     DialogResult res;
-                    res = MessageBox.Show("有新的升级程序最新版本号" + my_softversion + "，当前版本为" + softversion_me + "，" + "更新内容为：" + my_ChangeRemarks + "是否升级！", "升级提示", MessageBoxButtons.OKCancel);
+                    res = MessageBox.Show("有新的升级程序最新版本号" + my_softversion + "，当前版本为" + softversion_me + "，更新内容为：" + my_ChangeRemarks + "是否升级！", "升级提示", MessageBoxButtons.OKCancel);
                     if (res == DialogResult.Cancel) return;
 
-                    string my_kason = System.IO.Path.Combine(Application.StartupPath, "SoftwareUpdate.exe");
                     Process upgrade = new Process();
                     upgrade.StartInfo.UseShellExecute = false;
                     upgrade.StartInfo.RedirectStandardOutput = true;
-                    upgrade.StartInfo.FileName = my_kason;//升级路径
+                    upgrade.StartInfo.FileName = System.IO.Path.Combine(Application.StartupPath, "SoftwareUpdate.exe");//升级路径
                     upgrade.StartInfo.CreateNoWindow = true;
                     upgrade.StartInfo.Arguments = my_DownLocation + "  " + System.AppDomain.CurrentDomain.FriendlyName;
                     upgrade.Start();
