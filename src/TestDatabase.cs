@@ -324,7 +324,7 @@ namespace CYVENEX
 
                     if ((crc & 0x01) == 0x01)
                     {
-                        crc = ((crc >> 1)) ^ 0x8c;
+                        crc = (crc >> 1) ^ 0x8c;
                     }
                     else
                     {
